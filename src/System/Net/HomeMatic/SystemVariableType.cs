@@ -1,0 +1,12 @@
+namespace System.Net.HomeMatic
+{
+    public enum SystemVariableType
+    {
+        Unknown,
+        Logic,
+        Numeric,
+        Alert,
+        ValueList,
+        String
+    }
+}

@@ -1,0 +1,9 @@
+namespace System.Net.HomeMatic
+{
+    public enum TransmissionMode
+    {
+        Unknown,
+        Default,
+        AES
+    }
+}
