@@ -69,6 +69,11 @@ namespace System.Net.HomeMatic
             get { return _ise_id; }
         }
 
+        public override string ToString()
+        {
+            return "[System.Net.HomeMatic." + GetClassName() + "[" + _name + ";" + _ise_id + ";" + ValuesToString() + "]]";
+        }
+
         /// <summary>
         /// The hash is derived from ToString(), so it changes whenever the text form changes. Keep
         /// it stable while the object is a key in a dictionary or hash set.

@@ -228,7 +228,11 @@ namespace System.Net.HomeMatic
         [ComponentModel.Description("")]
         public HMRoom Room
         {
-            get { return _room; }
+            get
+            {
+                _room = Array.Find(Api.Rooms, r => Array.IndexOf(r.Channels, this) >= 0);
+                return _room;
+            }
         }
 
 

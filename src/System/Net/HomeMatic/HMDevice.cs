@@ -176,8 +176,8 @@ namespace System.Net.HomeMatic
         public void UpdateDeviceInfo()
         {
             var x = _api.GetApiData(ApiMethode.State, new Dictionary<string, object> { { "device_id", this._ise_id } });
-            // The second child of the response is used as the root, as in HMDataPoint.Update.
-            var n = x.ChildNodes[1].ChildNodes;
+            // The channels stand in the device node under the response's root, as in HMDataPoint.Update.
+            var n = x.ChildNodes[1]["device"].ChildNodes;
 
             var nodecount = n.Count;
 
@@ -205,9 +205,7 @@ namespace System.Net.HomeMatic
                                 {
                                     if (n[i].ChildNodes[j].Name == "datapoint")
                                     {
-                                        // Throws if a datapoint has no type attribute. The name
-                                        // LOWBAT is compared here, which matches the output string
-                                        // for Low_Batt and not the "low_batt" parse key.
+                                        // Throws if a datapoint has no type attribute.
                                         if (    n[i].ChildNodes[j].Attributes["type"].Value.ToUpper() == "UNREACH" ||
                                             n[i].ChildNodes[j].Attributes["type"].Value.ToUpper() == "STICKY_UNREACH" ||
                                             n[i].ChildNodes[j].Attributes["type"].Value.ToUpper() == "CONFIG_PENDING" ||

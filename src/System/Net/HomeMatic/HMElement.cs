@@ -113,8 +113,7 @@ namespace System.Net.HomeMatic
 
         protected DataPoint_Type GetDataPointType_By_String(string type)
         {
-            // Matching ignores case, and unlisted types map to Unknown. Low_Batt is parsed from
-            // "low_batt" but written back as "LOWBAT", so the two directions do not round-trip.
+            // Matching ignores case, and unlisted types map to Unknown.
             switch (type.ToLower())
             {
                 case "config_pending":
@@ -129,7 +128,7 @@ namespace System.Net.HomeMatic
                     return DataPoint_Type.Install_Mode;
                 case "level":
                     return DataPoint_Type.Level;
-                case "low_batt":
+                case "lowbat":
                     return DataPoint_Type.Low_Batt;
                 case "press_long":
                     return DataPoint_Type.Press_Long;

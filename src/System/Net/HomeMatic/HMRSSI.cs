@@ -36,12 +36,10 @@ namespace System.Net.HomeMatic
             _device = Device;
             Init(Data);
         }
-        /// <summary>
-        /// DeviceName is not stored, so _deviceString stays null and no data is loaded.
-        /// </summary>
         public HMRSSI(QuariRia Api, HMDevice Device, String DeviceName) : base(Api)
         {
             _device = Device;
+            _deviceString = DeviceName;
         }
 
         public HMDevice Device { get { return _device; } }

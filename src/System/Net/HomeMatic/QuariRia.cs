@@ -485,9 +485,7 @@ namespace System.Net.HomeMatic
             List<HMChannel> erg = new List<HMChannel>();
             foreach (KeyValuePair<int, HMChannel> kvp in _channels)
             {
-                // Room is dereferenced on every channel. A channel without a room throws here
-                // instead of being skipped.
-                if (kvp.Value.Room.IseID == room.IseID)
+                if (kvp.Value.Room?.IseID == room.IseID)
                 {
                     erg.Add(kvp.Value);
                 }
@@ -548,7 +546,7 @@ namespace System.Net.HomeMatic
                 {
                     if (kvp2.Value.Channel.IseID == kvp1.Value.IseID)
                     {
-                        if (kvp1.Value.Room.IseID == room.IseID)
+                        if (kvp1.Value.Room?.IseID == room.IseID)
                             erg.Add(kvp2.Value);
                     }
                 }
@@ -934,9 +932,7 @@ namespace System.Net.HomeMatic
             List<int> ids = new List<int>();
             foreach (KeyValuePair<int, HMDataPoint> kvp in _dataPoints)
             {
-                // Room is dereferenced for each data point. A channel with no room throws instead
-                // of being skipped.
-                if (kvp.Value.Channel.Room.IseID == Room.IseID)
+                if (kvp.Value.Channel.Room?.IseID == Room.IseID)
                 {
                     if (kvp.Value.DataType == DataPoint_Type.State)
                     {
@@ -970,7 +966,7 @@ namespace System.Net.HomeMatic
                     // The single id is matched against data point, channel, device and room ids
                     // together. If the same number is used at more than one level, all of those
                     // State points are switched.
-                    if ((kvp.Value.Channel.IseID == Ise_ID) || (kvp.Value.IseID == Ise_ID) || (kvp.Value.Channel.Device.IseID == Ise_ID) || (kvp.Value.Channel.Room.IseID == Ise_ID))
+                    if ((kvp.Value.Channel.IseID == Ise_ID) || (kvp.Value.IseID == Ise_ID) || (kvp.Value.Channel.Device.IseID == Ise_ID) || (kvp.Value.Channel.Room?.IseID == Ise_ID))
                     {
                         ids.Add(kvp.Value.IseID);
                         kvp.Value.Value = state;
@@ -988,6 +984,7 @@ namespace System.Net.HomeMatic
             // Each inner array is one requirement. A single name must be present; with several
             // names, at least one of them must be present.
             string[][] pars = new string[0][];
+            if (parameters == null) parameters = new Dictionary<string, object>();
             switch (Methode)
             {
                 case ApiMethode.MasterValue:
@@ -1018,9 +1015,6 @@ namespace System.Net.HomeMatic
                     }
                     if (par.Length == 1)
                     {
-                        // parameters is dereferenced without a null check. A method that has
-                        // requirements, called with no parameters, throws NullReferenceException
-                        // here instead of Exception_MissingArgument.
                         if (!parameters.ContainsKey(par[0]))
                         {
                             throw new Exception_MissingArgument(pars);
