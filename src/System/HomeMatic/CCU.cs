@@ -49,7 +49,7 @@ namespace System.HomeMatic
             {
                 bCalcSize = true;
                 state = img;
-                Update();
+                Invalidate();
             }
 
         }
@@ -113,8 +113,7 @@ namespace System.HomeMatic
             bInit = false;
             SetState(ImageState.Loading);
             _connectionState = ConnectionState.Connecting;
-            // A null URL differs from "" and is handed on to QuariRia.
-            if (_url != "")
+            if (!String.IsNullOrEmpty(_url))
             {
                 _api = new QuariRia(_url);
                 if (_api != null)
