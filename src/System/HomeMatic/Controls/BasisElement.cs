@@ -46,14 +46,14 @@ namespace System.HomeMatic.Controls
                     _device = null;
                 }
                 if (bApi) UpdateState();
-                Update();
+                Invalidate();
             }
         }
         protected Boolean bApi { get => _ccu != null && _ccu.Api != null; }
 
 
         protected Rectangle _imageRectangle;
-        private Boolean _calculateImageRectangle;
+        private Boolean _calculateImageRectangle = true;
         private Rectangle _drawingRectangle;
 
         protected Image _imageError;
@@ -80,6 +80,7 @@ namespace System.HomeMatic.Controls
 
         protected BasisElement()
         {
+            _drawingRectangle = ClientRectangle;
             Resize += BasisElement_Resize;
             Paint += BasisElement_Paint;
 
@@ -147,12 +148,12 @@ namespace System.HomeMatic.Controls
         private void BasisElement_MouseLeave(object sender, EventArgs e)
         {
             bMouseOver = false;
-            Update();
+            Invalidate();
         }
         private void BasisElement_MouseEnter(object sender, EventArgs e)
         {
             bMouseOver = true;
-            Update();
+            Invalidate();
         }
         private void BasisElement_Paint(object sender, PaintEventArgs e)
         {
@@ -217,7 +218,11 @@ namespace System.HomeMatic.Controls
                 g.FillRectangle(Brushes.Red, _drawingRectangle.X, _drawingRectangle.Y + _drawingRectangle.Height - 5, _drawingRectangle.Width, 5);
                 g.FillRectangle(Brushes.Red, _drawingRectangle.X + _drawingRectangle.Width - 5, _drawingRectangle.Y, 5, _drawingRectangle.Height);
             }
-            else g.DrawImage(_imageError, _drawingRectangle, _imageRectangle, GraphicsUnit.Pixel);
+            else
+            {
+                UpdateImageRectangle(img);
+                g.DrawImage(img, _drawingRectangle, _imageRectangle, GraphicsUnit.Pixel);
+            }
         }
         protected abstract void DrawImages(Graphics g);
 
@@ -318,7 +323,8 @@ namespace System.HomeMatic.Controls
 
         private void BasisElement_Resize(object sender, EventArgs e)
         {
-            Update();
+            _drawingRectangle = ClientRectangle;
+            Invalidate();
         }
 
         public Image Image_Error
@@ -378,7 +384,7 @@ namespace System.HomeMatic.Controls
                     _device = null;
                 }
                 if (bApi) UpdateState();
-                Update();
+                Invalidate();
             }
         }
         [Editor(typeof(Channel_Type_Editor), typeof(UITypeEditor))]
