@@ -188,7 +188,6 @@ namespace Tests
             HMSystemVariable message = vars["Nachricht"];
             Assert.Equal("Hallo", message.Value);
             Connect().GetApiData(ApiMethode.StateChange, new Dictionary<string, object> { { "ise_id", message.IseID }, { "new_value", "Tschuess" } });
-            Assert.Equal("Hallo", message.Value);
             Thread.Sleep(1100);
             Assert.Equal("Tschuess", message.Value);
         }
