@@ -32,6 +32,7 @@ namespace Tests
             HMChannel heating = api.GetChannel(2040);
             Assert.Same(thermostat, heating.Device);
             Assert.Equal("Thermostat Bad", heating.DeviceName);
+            Assert.Equal(3, heating.Type);
             Assert.Equal(4, heating.DataPoints.Length);
             Assert.Equal(4, api.GetDataPointList(heating).Length);
             HMDataPoint setPoint = api.GetDataPoint(2042);

@@ -60,6 +60,7 @@ namespace System.Net.HomeMatic
         /// <param name="Data"></param>
         public void Init(XmlNode Data)
         {
+            _type = Attr_Int32(Data, "type");
             _address = Attr_String(Data, "address");
             _direction = Attr_Direction(Data, "direction");
             _parentDevice = Attr_Int32(Data, "parent_device");
