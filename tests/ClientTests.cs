@@ -1,5 +1,8 @@
+using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
+using System.Net;
 using System.Net.HomeMatic;
 using System.Net.HomeMatic.Events;
 using System.Net.HomeMatic.Exceptions;
@@ -71,6 +74,12 @@ namespace Tests
             QuariRia fresh = Connect();
             Assert.Equal("true", fresh.GetChannel(1010).Value);
             Assert.Equal("true", fresh.GetChannel(1020).Value);
+
+            CultureInfo culture = Thread.CurrentThread.CurrentCulture;
+            Thread.CurrentThread.CurrentCulture = new CultureInfo("de-DE");
+            try { api.SetState(api.GetChannel(1010), 0.5f); }
+            finally { Thread.CurrentThread.CurrentCulture = culture; }
+            Assert.Equal("0.5", Connect().GetChannel(1010).Value);
         }
 
         [Fact]
@@ -94,16 +103,32 @@ namespace Tests
         [Fact]
         public void RefreshBringsInValuesChangedOnTheUnit()
         {
+            api.URL = Url + "missing/";
+            Assert.Throws<WebException>(() => api.UpdateDevices(false));
+            api.URL = Url;
             QuariRia second = Connect();
             second.SetState(second.GetChannel(1010), true);
-            second.SetState(second.GetChannel(1020), false);
-
-            api.UpdateDataPointValues(api.GetChannel(1010));
+            Refresh(() => api.UpdateDevices(false));
             Assert.Equal("true", api.GetDataPoint(1011).Value);
+
+            second.SetState(second.GetChannel(1010), false);
+            second.SetState(second.GetChannel(1020), false);
+            Refresh(() => api.UpdateDataPointValues(api.GetChannel(1010)));
+            Assert.Equal("false", api.GetDataPoint(1011).Value);
             Assert.Equal("true", api.GetDataPoint(1021).Value);
 
-            api.UpdateDataPointValues(new[] { 1021 });
+            Refresh(() => api.UpdateDataPointValues(new[] { 1021 }));
             Assert.Equal("false", api.GetDataPoint(1021).Value);
+        }
+
+        /// <summary>
+        /// A refresh reads from the unit and sends nothing back to it.
+        /// </summary>
+        private void Refresh(Action refresh)
+        {
+            int asked = Requests.Length;
+            refresh();
+            Assert.DoesNotContain("statechange", Requests.Substring(asked));
         }
 
         [Fact]

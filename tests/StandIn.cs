@@ -16,6 +16,7 @@ namespace Tests
     public class StandIn : IDisposable
     {
         private readonly CcuStandIn _standIn;
+        private readonly StringWriter _requests = new StringWriter();
 
         public StandIn()
         {
@@ -23,11 +24,16 @@ namespace Tests
             probe.Start();
             int port = ((IPEndPoint)probe.LocalEndpoint).Port;
             probe.Stop();
-            _standIn = new CcuStandIn(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "ccu.xml"), TextWriter.Null);
+            _standIn = new CcuStandIn(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "ccu.xml"), _requests);
             _standIn.Start(port);
         }
 
         public string Url => _standIn.Url;
+
+        /// <summary>
+        /// The stand-in's lines so far, one per request.
+        /// </summary>
+        public string Requests => _requests.ToString();
 
         public QuariRia Connect() => new QuariRia(Url);
 

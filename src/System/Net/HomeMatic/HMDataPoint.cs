@@ -48,11 +48,11 @@ namespace System.Net.HomeMatic
         public void Init(XmlNode Data)
         {
             _type = Attr_DataPointType(Data, "type");
-            // On re-initialisation the value goes through the Value setter, so listeners can veto
-            // it. An accepted change is also sent back to the unit as a state change.
+            // On re-initialisation the value goes through the change path without sending, so
+            // listeners can veto it and the value read from the unit is not sent back to it.
             if (bInit)
             {
-                this.Value = Attr_String(Data, "value");
+                changeValue(Attr_String(Data, "value"));
             }
             else
             {
@@ -157,7 +157,7 @@ namespace System.Net.HomeMatic
         /// Returns true only when the value differed and was accepted. An equal value returns false
         /// without raising events.
         /// </summary>
-        protected bool changeValue(string newValue, bool bSendApi = false)
+        protected internal bool changeValue(string newValue, bool bSendApi = false)
         {
             if (_value != newValue)
             {

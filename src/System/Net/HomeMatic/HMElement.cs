@@ -48,13 +48,12 @@ namespace System.Net.HomeMatic
         }
 
         /// <summary>
-        /// Parses with the current culture, so a decimal point may be misread under cultures that
-        /// use a comma.
+        /// The unit writes numbers with a decimal point, whatever the current culture.
         /// </summary>
         protected float Attr_Single(XmlNode node, string Attr)
         {
             if (node.Attributes[Attr] == null) return 0;
-            return Convert.ToSingle(node.Attributes[Attr].Value);
+            return Convert.ToSingle(node.Attributes[Attr].Value, Globalization.CultureInfo.InvariantCulture);
         }
 
         protected bool Attr_Bool(XmlNode node, string Attr)

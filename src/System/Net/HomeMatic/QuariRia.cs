@@ -114,8 +114,7 @@ namespace System.Net.HomeMatic
         public void UpdateDevices(bool bClear = false)
         {
             // Re-entrancy guard: a call made while an update is running returns at once without
-            // loading anything. The flag is not reset if GetApiData or parsing throws, so after
-            // one failure every later call returns without doing anything.
+            // loading anything. The flag is reset even if GetApiData or parsing throws.
             if (bUpdateInProgress) return;
 
             bUpdateInProgress = true;
@@ -131,13 +130,23 @@ namespace System.Net.HomeMatic
                 _dataPoints.Clear();
             }
 
-            XmlNode xml = GetApiData(ApiMethode.StateList);
-            // ChildNodes[1] assumes the response has exactly one node before the root element (the
-            // XML declaration); a response without it would select nothing or the wrong node. If
-            // GetApiData returned null, this line throws a NullReferenceException.
-            InitDevices(xml.ChildNodes[1].ChildNodes);
+            // The id lists cached by UpdateDataPointValues are rebuilt, so they take in new data points.
+            update_datapoint_string = "";
+            update_datapoint_string_Channel.Clear();
+            update_datapoint_string_Device.Clear();
 
-            bUpdateInProgress = false;
+            try
+            {
+                XmlNode xml = GetApiData(ApiMethode.StateList);
+                // ChildNodes[1] assumes the response has exactly one node before the root element (the
+                // XML declaration); a response without it would select nothing or the wrong node. If
+                // GetApiData returned null, this line throws a NullReferenceException.
+                InitDevices(xml.ChildNodes[1].ChildNodes);
+            }
+            finally
+            {
+                bUpdateInProgress = false;
+            }
         }
         private void InitDevices(XmlNodeList nodes)
         {
@@ -252,9 +261,8 @@ namespace System.Net.HomeMatic
 
         public void UpdateDataPointValues()
         {
-            // The cached id list is built only once, on the first call. Data points added by a
-            // later UpdateDevices are never included unless the string is reset. If no data point
-            // has a matching type, the string stays empty, and it is rebuilt on every call.
+            // The cached id list is built on the first call after each UpdateDevices. If no data
+            // point has a matching type, the string stays empty, and it is rebuilt on every call.
             if (update_datapoint_string == "")
             {
                 foreach (KeyValuePair<int, HMDataPoint> kvp in _dataPoints)
@@ -291,7 +299,7 @@ namespace System.Net.HomeMatic
 
                         if (_dataPoints.ContainsKey(iseID))
                         {
-                            _dataPoints[iseID].Value = value;
+                            _dataPoints[iseID].changeValue(value);
                         }
                     }
                 }
@@ -304,7 +312,7 @@ namespace System.Net.HomeMatic
             if (!update_datapoint_string_Channel.ContainsKey(channel.IseID))
             {
                 // This local shadows the field of the same name, so the all-data-point cache is
-                // not touched. The result is cached per channel id and never rebuilt.
+                // not touched. The result is cached per channel id until the next UpdateDevices.
                 string update_datapoint_string = "";
                 foreach (KeyValuePair<int, HMDataPoint> kvp in _dataPoints)
                 {
@@ -341,7 +349,7 @@ namespace System.Net.HomeMatic
 
                         if (_dataPoints.ContainsKey(iseID))
                         {
-                            _dataPoints[iseID].Value = value;
+                            _dataPoints[iseID].changeValue(value);
                         }
                     }
                 }
@@ -351,8 +359,7 @@ namespace System.Net.HomeMatic
         {
             if (device == null) return;
 
-            // The cache is keyed by device id and built once. Data points added to the device
-            // later are not picked up.
+            // The cache is keyed by device id and built once after each UpdateDevices.
             if (!update_datapoint_string_Device.ContainsKey(device.IseID))
             {
                 string update_datapoint_string = "";
@@ -391,7 +398,7 @@ namespace System.Net.HomeMatic
 
                         if (_dataPoints.ContainsKey(iseID))
                         {
-                            _dataPoints[iseID].Value = value;
+                            _dataPoints[iseID].changeValue(value);
                         }
                     }
                 }
@@ -415,7 +422,7 @@ namespace System.Net.HomeMatic
 
                         if (_dataPoints.ContainsKey(iseID))
                         {
-                            _dataPoints[iseID].Value = value;
+                            _dataPoints[iseID].changeValue(value);
                         }
                     }
                 }
@@ -437,7 +444,7 @@ namespace System.Net.HomeMatic
 
                         if (_dataPoints.ContainsKey(iseID))
                         {
-                            _dataPoints[iseID].Value = value;
+                            _dataPoints[iseID].changeValue(value);
                         }
                     }
                 }
@@ -812,16 +819,16 @@ namespace System.Net.HomeMatic
                     foreach (KeyValuePair<string, object> p in parameters)
                     {
                         var par = FormatValue(p.Value);
-                        // Keys and values are appended without URL encoding. State text with '&',
-                        // '=' or spaces changes the query.
-                        url += (first ? "?" : "&") + p.Key + "=" + par;
+                        // Values are URL encoded, so state text with '&', '=' or spaces stays one value.
+                        url += (first ? "?" : "&") + p.Key + "=" + Uri.EscapeDataString(par);
                         first = false;
                     }
                 }
                 Log("- Called URL is: " + url);
                 // Network errors from WebClient and XML parse errors from LoadXml propagate to the
-                // caller. The WebClient is never disposed.
-                var s = wc.DownloadString(url);
+                // caller.
+                string s;
+                using (wc) s = wc.DownloadString(url);
                 System.Diagnostics.Debug.WriteLine("URL: " + url);
                 System.Diagnostics.Debug.WriteLine(s);
                 Log("- XML Success: " + s);
@@ -854,9 +861,8 @@ namespace System.Net.HomeMatic
         #region "SetState"
         public void SetState(HMChannel Channel, float state)
         {
-            // float.ToString follows the current culture, so under a German culture 0.5 becomes
-            // "0,5".
-            SetState(Channel, state.ToString());
+            // The unit reads numbers with a decimal point, whatever the current culture.
+            SetState(Channel, state.ToString(Globalization.CultureInfo.InvariantCulture));
         }
         public void SetState(HMChannel Channel, int state)
         {
@@ -888,7 +894,7 @@ namespace System.Net.HomeMatic
         }
         public void SetState(HMDevice Device, float state)
         {
-            SetState(Device, state.ToString());
+            SetState(Device, state.ToString(Globalization.CultureInfo.InvariantCulture));
         }
         public void SetState(HMDevice Device, int state)
         {
@@ -917,7 +923,7 @@ namespace System.Net.HomeMatic
         }
         public void SetState(HMRoom Room, float state)
         {
-            SetState(Room, state.ToString());
+            SetState(Room, state.ToString(Globalization.CultureInfo.InvariantCulture));
         }
         public void SetState(HMRoom Room, int state)
         {
@@ -946,7 +952,7 @@ namespace System.Net.HomeMatic
         }
         public void SetState(int Ise_ID, float state)
         {
-            SetState(Ise_ID, state.ToString());
+            SetState(Ise_ID, state.ToString(Globalization.CultureInfo.InvariantCulture));
         }
         public void SetState(int Ise_ID, int state)
         {
