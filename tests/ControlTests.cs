@@ -5,6 +5,7 @@ using System.HomeMatic;
 using System.HomeMatic.Controls.EditorWindows;
 using System.Linq;
 using System.Net.HomeMatic;
+using System.Threading;
 using System.Windows.Forms;
 using System.Windows.Forms.Design;
 using Xunit;
@@ -22,12 +23,30 @@ namespace Tests
             return ccu;
         }
 
+        /// <summary>
+        /// Counts the paints of a shown control that follow the given change.
+        /// </summary>
+        private static int PaintsAfter(Control control, Action change)
+        {
+            int paints = 0;
+            using (var form = new Form { Visible = true })
+            {
+                form.Controls.Add(control);
+                Application.DoEvents();
+                control.Paint += (s, e) => paints++;
+                change();
+                Application.DoEvents();
+                form.Controls.Remove(control);
+            }
+            return paints;
+        }
+
         [Fact]
         public void CcuConnectsThroughItsUrl()
         {
             var ccu = new CCU();
             Assert.Equal(CCU.ConnectionState.Disconnected, ccu.Connection);
-            ccu.URL = Url;
+            Assert.NotEqual(0, PaintsAfter(ccu, () => ccu.URL = Url));
             Assert.Equal(CCU.ConnectionState.Connected, ccu.Connection);
             Assert.Equal("1.15", ccu.Version);
             Assert.Equal(new[] { 1000, 2000 }, ccu.Api.Devices.Select(d => d.IseID).OrderBy(i => i));
@@ -55,15 +74,16 @@ namespace Tests
         public void BoundElementDrawsTheCallersImageAndTexts()
         {
             var element = new TestElement { CCU_Station = Connected() };
-            element.Channel_IseID = 1010;
+            int paints = PaintsAfter(element, () => element.Channel_IseID = 1010);
+            Assert.NotEqual(0, paints);
             Assert.Equal(1010, element.Channel.IseID);
             Assert.Equal(1000, element.Device.IseID);
             Assert.True(element.Info.LowBattery);
 
             Bitmap bmp = element.Render();
             Assert.Equal(TestElement.ImageColor.ToArgb(), bmp.GetPixel(50, 30).ToArgb());
-            Assert.Equal(1, element.ImagesDrawn);
-            Assert.Equal(1, element.TextsDrawn);
+            Assert.Equal(paints + 1, element.ImagesDrawn);
+            Assert.Equal(paints + 1, element.TextsDrawn);
 
             element.Channel_IseID = 0;
             Assert.Null(element.Channel);
@@ -89,6 +109,20 @@ namespace Tests
             Assert.Equal(270, element.Rotation);
             element.Rotation = 725;
             Assert.Equal(5, element.Rotation);
+        }
+
+        [Fact]
+        public void TimerUpdatesTheStateUntilTheElementIsDisposed()
+        {
+            var element = new TestElement();
+            Thread.Sleep(300);
+            Assert.True(element.Updates > 2);
+
+            element.Dispose();
+            Thread.Sleep(100);
+            int updates = element.Updates;
+            Thread.Sleep(300);
+            Assert.Equal(updates, element.Updates);
         }
 
         [Fact]

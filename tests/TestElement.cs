@@ -13,7 +13,7 @@ namespace Tests
         public static readonly Color ImageColor = Color.FromArgb(255, 0, 128, 0);
         private readonly Bitmap _image = new Bitmap(8, 8);
         public bool ReadOnly;
-        public int Toggles, Sets, ImagesDrawn, TextsDrawn;
+        public int Toggles, Sets, Updates, ImagesDrawn, TextsDrawn;
 
         public TestElement()
         {
@@ -38,9 +38,9 @@ namespace Tests
 
         protected override void DrawTexts(Graphics g) => TextsDrawn++;
         protected override bool IsReadOnly() => ReadOnly;
-        protected override double DefaultUpdateInterval() => 0;
+        protected override double DefaultUpdateInterval() => 50;
         public override bool SetState(bool NewState) { Sets++; _state = NewState; return true; }
         public override bool ToggleState() { Toggles++; return true; }
-        public override void UpdateState() { }
+        public override void UpdateState() => Updates++;
     }
 }

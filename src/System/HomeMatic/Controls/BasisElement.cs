@@ -101,9 +101,8 @@ namespace System.HomeMatic.Controls
 
         private void setUpdateTimer(double value)
         {
-            // A value of zero or below drops the reference but does not stop an existing timer,
-            // which keeps firing.
-            if (value <= 0) tmr = null;
+            // A value of zero or below stops and releases an existing timer.
+            if (value <= 0) { tmr?.Dispose(); tmr = null; }
             else if (value > int.MaxValue)
             {
                 // System.Timers.Timer takes at most int.MaxValue ms, so larger values are capped
@@ -130,6 +129,12 @@ namespace System.HomeMatic.Controls
                 }
                 else tmr.Interval = value;
             }
+        }
+
+        protected override void Dispose(bool disposing)
+        {
+            if (disposing) setUpdateTimer(0);
+            base.Dispose(disposing);
         }
 
         /// <summary>
@@ -251,7 +256,8 @@ namespace System.HomeMatic.Controls
             g.DrawString(Text, Font, bgBrush, x + 2, y + 1);
             g.DrawString(Text, Font, bgBrush, x + 1, y + 2);
 
-            g.DrawString(Text, Font, new SolidBrush(ForeColor), x, y);
+            using (Brush fgBrush = new SolidBrush(ForeColor)) g.DrawString(Text, Font, fgBrush, x, y);
+            Font.Dispose();
         }
         protected void WriteText(Graphics g, String Text, float FontSize, float x, float y)
         {
@@ -274,7 +280,8 @@ namespace System.HomeMatic.Controls
             g.DrawString(Text, Font, bgBrush, x + 2, y + 1);
             g.DrawString(Text, Font, bgBrush, x + 1, y + 2);
 
-            g.DrawString(Text, Font, new SolidBrush(ForeColor), x, y);
+            using (Brush fgBrush = new SolidBrush(ForeColor)) g.DrawString(Text, Font, fgBrush, x, y);
+            Font.Dispose();
         }
         protected void WriteText(Graphics g, String Text, float x, float y)
         {
@@ -296,7 +303,7 @@ namespace System.HomeMatic.Controls
             g.DrawString(Text, Font, bgBrush, x + 2, y + 1);
             g.DrawString(Text, Font, bgBrush, x + 1, y + 2);
 
-            g.DrawString(Text, Font, new SolidBrush(ForeColor), x, y);
+            using (Brush fgBrush = new SolidBrush(ForeColor)) g.DrawString(Text, Font, fgBrush, x, y);
         }
         protected void WriteText(Graphics g, String Text, Font Font, float x, float y)
         {
@@ -318,7 +325,7 @@ namespace System.HomeMatic.Controls
             g.DrawString(Text, Font, bgBrush, x + 2, y + 1);
             g.DrawString(Text, Font, bgBrush, x + 1, y + 2);
 
-            g.DrawString(Text, Font, new SolidBrush(ForeColor), x, y);
+            using (Brush fgBrush = new SolidBrush(ForeColor)) g.DrawString(Text, Font, fgBrush, x, y);
         }
 
         private void BasisElement_Resize(object sender, EventArgs e)
