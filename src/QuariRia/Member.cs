@@ -10,8 +10,8 @@ namespace QuariRia
         /// <summary>
         /// 0 只获取离职 1只获取在职 2只获取ZP 3 只获取ZZ 4不过滤（默认）
         /// </summary>
-        public static int IsResign { get { return isResign; } set { isResign = value; } }
-        static int isResign = 4;
+        public static int IsResign { get { return isResign ?? 4; } set { isResign = value; } }
+        [ThreadStatic] static int? isResign;
         /// <summary>
         /// 获得公司所有人员资料
         /// </summary>
@@ -124,9 +124,9 @@ namespace QuariRia
             if (dt.Rows.Count > 0)
             {
                 if (IsResign == 0)
-                    dt = F.FWhere(dt, "YG_SX<>'LZ'");
-                else if (IsResign == 1)
                     dt = F.FWhere(dt, "YG_SX='LZ'");
+                else if (IsResign == 1)
+                    dt = F.FWhere(dt, "YG_SX<>'LZ'");
                 else if (IsResign == 2)
                     dt = F.FWhere(dt, "YG_SX='ZP'");
                 else if (IsResign == 3)
@@ -171,7 +171,7 @@ namespace QuariRia
         /// </summary>
         private static string Info_Str(string Xph, int ico, out int memberid)
         {
-            IsResign = 0;
+            IsResign = 1;
             DataTable dt = new DataTable();
             if (ico == 1)
                 dt = GetMemberId(F.FToInt(Xph));

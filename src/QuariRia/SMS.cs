@@ -46,7 +46,7 @@ namespace QuariRia
             lis.Add(msg);
             lis.Add(sendtime.ToString());
             lis.Add(Name);
-            lis.Add("192.168.0.102");
+            lis.Add(JM.ip());
             lis.Add("");
             th.Start(lis);
         }
