@@ -52,6 +52,8 @@ namespace Tests
             Assert.Equal(new[] { 1000, 2000 }, ccu.Api.Devices.Select(d => d.IseID).OrderBy(i => i));
             ccu.URL = "";
             Assert.Equal(CCU.ConnectionState.Disconnected, ccu.Connection);
+            Assert.Null(ccu.Api);
+            Assert.Null(ccu.Version);
         }
 
         [Fact]

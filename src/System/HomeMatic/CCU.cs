@@ -111,6 +111,8 @@ namespace System.HomeMatic
         private void Init()
         {
             bInit = false;
+            _api = null;
+            _version = null;
             SetState(ImageState.Loading);
             _connectionState = ConnectionState.Connecting;
             if (!String.IsNullOrEmpty(_url))
