@@ -147,8 +147,8 @@ namespace System.Net.HomeMatic
                     // guards against any later addition of such an ID.
                     if (ChannelIseID > 0)
                     {
-                        var I = Api.GetChannel(ChannelIseID);
-                        if (I != null) ret.Add(I);
+                        var channel = Api.GetChannel(ChannelIseID);
+                        if (channel != null) ret.Add(channel);
                     }
                 }
 
@@ -169,13 +169,13 @@ namespace System.Net.HomeMatic
                 {
                     if (ChannelIseID > 0)
                     {
-                        var o = Api.GetChannel(ChannelIseID);
-                        if (o != null)
+                        var channel = Api.GetChannel(ChannelIseID);
+                        if (channel != null)
                         {
-                            var d = Api.GetDataPointList(o);
+                            var dataPoints = Api.GetDataPointList(channel);
                             // Data points from every resolved channel are appended in channel
                             // order. Duplicates are not removed.
-                            if (d.Length > 0) ret.AddRange(d);
+                            if (dataPoints.Length > 0) ret.AddRange(dataPoints);
                         }
                     }
                 }
@@ -196,12 +196,12 @@ namespace System.Net.HomeMatic
                 {
                     if (ChannelIseID > 0)
                     {
-                        var o = Api.GetChannel(ChannelIseID);
-                        if (o != null)
+                        var channel = Api.GetChannel(ChannelIseID);
+                        if (channel != null)
                         {
                             // Channels that share a device add that device only once. Contains
                             // compares by Equals, which is not overridden in the shown code.
-                            if (o.Device != null && !ret.Contains(o.Device)) ret.Add(o.Device);
+                            if (channel.Device != null && !ret.Contains(channel.Device)) ret.Add(channel.Device);
                         }
                     }
                 }

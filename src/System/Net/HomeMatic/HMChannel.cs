@@ -246,9 +246,9 @@ namespace System.Net.HomeMatic
         {
             // The list is checked again for this channel's ID, so a list that holds data points
             // from other channels cannot return a match. Returns null when no match is found.
-            var l = Api.GetDataPointList(this);
+            var dataPoints = Api.GetDataPointList(this);
 
-            foreach (var item in l)
+            foreach (var item in dataPoints)
             {
                 if (item.Channel.IseID == this._ise_id)
                 {
@@ -269,9 +269,9 @@ namespace System.Net.HomeMatic
         /// <returns></returns>
         public HMDataPoint GetDataPoint(int IseID)
         {
-            var l = Api.GetDataPointList(this);
+            var dataPoints = Api.GetDataPointList(this);
 
-            foreach (var item in l)
+            foreach (var item in dataPoints)
             {
                 if (item.Channel.IseID == this._ise_id)
                 {
@@ -329,17 +329,17 @@ namespace System.Net.HomeMatic
         /// <summary>
         /// Gibt eine Datenpunkt Instance zurück.
         /// </summary>
-        /// <param name="_type"></param>
+        /// <param name="Type"></param>
         /// <returns></returns>
-        public HMDataPoint GetDataPoint(DataPoint_Type _type)
+        public HMDataPoint GetDataPoint(DataPoint_Type Type)
         {
-            var l = Api.GetDataPointList(this);
+            var dataPoints = Api.GetDataPointList(this);
 
-            foreach (var item in l)
+            foreach (var item in dataPoints)
             {
                 if (item.Channel.IseID == this._ise_id)
                 {
-                    if (item.DataType == _type)
+                    if (item.DataType == Type)
                     {
                         return item;
                     }

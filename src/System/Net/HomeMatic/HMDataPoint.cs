@@ -80,22 +80,22 @@ namespace System.Net.HomeMatic
         /// </summary>
         public void Update()
         {
-            var x = _api.GetApiData(ApiMethode.State, new Dictionary<string, object> { { "device_id", this.Channel.Device.IseID } });
+            var xml = _api.GetApiData(ApiMethode.State, new Dictionary<string, object> { { "device_id", this.Channel.Device.IseID } });
 
             // The second child of the response document is used as the root, on the assumption
             // that the first is the XML declaration.
-            var n = x.ChildNodes[1].ChildNodes;
-            var nodecount = n.Count;
+            var nodes = xml.ChildNodes[1].ChildNodes;
+            var nodecount = nodes.Count;
 
             if (nodecount > 0)
             {
                 // Iteriere durch das komplette Dokument
                 for (int i = 0; i < nodecount; i++)
                 {
-                    if (n[i].Name == "device")
+                    if (nodes[i].Name == "device")
                     {
                         // Es ist ein HomeMatic Device
-                        var nc_device = n[i].ChildNodes;
+                        var nc_device = nodes[i].ChildNodes;
                         var count = nc_device.Count;
 
                         if (count > 0)

@@ -175,11 +175,11 @@ namespace System.Net.HomeMatic
 
         public void UpdateDeviceInfo()
         {
-            var x = _api.GetApiData(ApiMethode.State, new Dictionary<string, object> { { "device_id", this._ise_id } });
+            var xml = _api.GetApiData(ApiMethode.State, new Dictionary<string, object> { { "device_id", this._ise_id } });
             // The channels stand in the device node under the response's root, as in HMDataPoint.Update.
-            var n = x.ChildNodes[1]["device"].ChildNodes;
+            var nodes = xml.ChildNodes[1]["device"].ChildNodes;
 
-            var nodecount = n.Count;
+            var nodecount = nodes.Count;
 
             // The timestamp is set even when no matching channel is found, so a failed lookup is
             // not retried for 3 seconds.
@@ -193,27 +193,27 @@ namespace System.Net.HomeMatic
                     //Finde Channel 0
                     for (int i = 0; i < nodecount; i++)
                     {
-                        if (n[i].Name == "channel")
+                        if (nodes[i].Name == "channel")
                         {
-                            if (n[i].HasChildNodes)
+                            if (nodes[i].HasChildNodes)
                             {
-                                var datepointCount = n[i].ChildNodes.Count;
+                                var datepointCount = nodes[i].ChildNodes.Count;
                                 var foundedDP = 0;
 
                                 #region Findet die SystemChannel anhand der Daten punkte
                                 for (int j = 0; j < datepointCount; j++)
                                 {
-                                    if (n[i].ChildNodes[j].Name == "datapoint")
+                                    if (nodes[i].ChildNodes[j].Name == "datapoint")
                                     {
                                         // Throws if a datapoint has no type attribute.
-                                        if (    n[i].ChildNodes[j].Attributes["type"].Value.ToUpper() == "UNREACH" ||
-                                            n[i].ChildNodes[j].Attributes["type"].Value.ToUpper() == "STICKY_UNREACH" ||
-                                            n[i].ChildNodes[j].Attributes["type"].Value.ToUpper() == "CONFIG_PENDING" ||
-                                            n[i].ChildNodes[j].Attributes["type"].Value.ToUpper() == "RSSI_DEVICE" ||
-                                            n[i].ChildNodes[j].Attributes["type"].Value.ToUpper() == "LOWBAT" ||
-                                            n[i].ChildNodes[j].Attributes["type"].Value.ToUpper() == "RSSI_PEER" ||
-                                            n[i].ChildNodes[j].Attributes["type"].Value.ToUpper() == "DEVICE_IN_BOOTLOADER" ||
-                                            n[i].ChildNodes[j].Attributes["type"].Value.ToUpper() == "UPDATE_PENDING")
+                                        if (    nodes[i].ChildNodes[j].Attributes["type"].Value.ToUpper() == "UNREACH" ||
+                                            nodes[i].ChildNodes[j].Attributes["type"].Value.ToUpper() == "STICKY_UNREACH" ||
+                                            nodes[i].ChildNodes[j].Attributes["type"].Value.ToUpper() == "CONFIG_PENDING" ||
+                                            nodes[i].ChildNodes[j].Attributes["type"].Value.ToUpper() == "RSSI_DEVICE" ||
+                                            nodes[i].ChildNodes[j].Attributes["type"].Value.ToUpper() == "LOWBAT" ||
+                                            nodes[i].ChildNodes[j].Attributes["type"].Value.ToUpper() == "RSSI_PEER" ||
+                                            nodes[i].ChildNodes[j].Attributes["type"].Value.ToUpper() == "DEVICE_IN_BOOTLOADER" ||
+                                            nodes[i].ChildNodes[j].Attributes["type"].Value.ToUpper() == "UPDATE_PENDING")
                                         {
                                             foundedDP = foundedDP + 1;
                                         }
@@ -225,10 +225,10 @@ namespace System.Net.HomeMatic
                                 // channel that qualifies wins.
                                 if (foundedDP > 1)
                                 {
-                                    DeviceInfo l = new DeviceInfo();
-                                    l.Data(n[i]);
-                                    _systemChannel = Convert.ToInt32(n[i].Attributes["ise_id"].Value);
-                                    _lastDeviceInfo = l;
+                                    DeviceInfo info = new DeviceInfo();
+                                    info.Data(nodes[i]);
+                                    _systemChannel = Convert.ToInt32(nodes[i].Attributes["ise_id"].Value);
+                                    _lastDeviceInfo = info;
                                     return;
                                 }
                                 #endregion
@@ -247,11 +247,11 @@ namespace System.Net.HomeMatic
                     {
                         // Requires every channel node to carry an ise_id attribute, otherwise it
                         // throws. If the known channel is missing, the old info stays.
-                        if (n[i].Name == "channel" && Convert.ToInt32(n[i].Attributes["ise_id"].Value) == _systemChannel)
+                        if (nodes[i].Name == "channel" && Convert.ToInt32(nodes[i].Attributes["ise_id"].Value) == _systemChannel)
                         {
-                            DeviceInfo l = new DeviceInfo();
-                            l.Data(n[i]);
-                            _lastDeviceInfo = l;
+                            DeviceInfo info = new DeviceInfo();
+                            info.Data(nodes[i]);
+                            _lastDeviceInfo = info;
                             return;
                         }
                     }

@@ -14,14 +14,14 @@ namespace System.Net.HomeMatic.Exceptions
         {
         }
 
-        public static String sJoin(String[][] s2)
+        public static String sJoin(String[][] RequiredArguments)
         {
-            List<String> s = new List<String>();
-            foreach (String[] s1 in s2)
+            List<String> requirements = new List<String>();
+            foreach (String[] alternatives in RequiredArguments)
             {
-                s.Add(string.Join(" or ", s1));
+                requirements.Add(string.Join(" or ", alternatives));
             }
-            return string.Join(", ", s.ToArray());
+            return string.Join(", ", requirements.ToArray());
         }
     }
 }
