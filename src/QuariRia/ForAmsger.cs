@@ -198,8 +198,7 @@ namespace QuariRia
         /// </summary>
         private static void Set(object obj)
         {
-            Dictionary<string, string> dic = new Dictionary<string, string>();
-            dic = (Dictionary<string, string>)obj;
+            Dictionary<string, string> dic = (Dictionary<string, string>)obj;
             string Url = "?Ip=";
             foreach (KeyValuePair<string, string> kvp in dic)
             {

@@ -78,8 +78,7 @@ namespace QuariRia
         /// </summary>
         private static void Set1(object obj)
         {
-            Dictionary<string, string> dic = new Dictionary<string, string>();
-            dic = (Dictionary<string, string>)obj;
+            Dictionary<string, string> dic = (Dictionary<string, string>)obj;
             string Url = "?Ip=";
             foreach (KeyValuePair<string, string> kvp in dic)
             {
@@ -93,8 +92,7 @@ namespace QuariRia
         /// </summary>
         private static void Set2(object obj)
         {
-            Dictionary<string, string> dic = new Dictionary<string, string>();
-            dic = (Dictionary<string, string>)obj;
+            Dictionary<string, string> dic = (Dictionary<string, string>)obj;
             string Url = "?Ip=";
             foreach (KeyValuePair<string, string> kvp in dic)
             {

@@ -56,8 +56,7 @@ namespace QuariRia
         /// </summary>
         private static void Set(object obj)
         {
-            List<string> lis = new List<string>();
-            lis = (List<string>)obj;
+            List<string> lis = (List<string>)obj;
             Config.Z_F.GetWeb("A_Sms/AddSMS.ashx?mbno=" + F.FDES(lis[0], 1) + "&msg=" + F.FDES(lis[1], 1) + "&sendtime=" + F.FDES(lis[2], 1) + "&v1=" + F.FDES(lis[3], 1) + "&ip=" + F.FDES(lis[4], 1) + "&Url=" + F.FDES(lis[5], 1));
         }
     }

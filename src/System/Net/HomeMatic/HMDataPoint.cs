@@ -189,13 +189,12 @@ namespace System.Net.HomeMatic
                     }
                     #endregion
 
-                    var ht_api = new Dictionary<string, object> { { "ise_id", _ise_id }, { "new_value", newValue } };
                     // Resetting the timestamp keeps the next read within 10 seconds from
                     // triggering a refresh.
                     lastUpdateTime = DateTime.Now;
                     if (bSendApi)
                     {
-                        var t = _api.GetApiData(ApiMethode.StateChange, ht_api);
+                        _api.GetApiData(ApiMethode.StateChange, new Dictionary<string, object> { { "ise_id", _ise_id }, { "new_value", newValue } });
                     }
                 }
                 return accept;

@@ -730,11 +730,11 @@ namespace System.Net.HomeMatic
         {
             // Throws NullReferenceException when Prog is null. The response is not inspected, so a
             // run that fails on the unit is not reported.
-            XmlDocument xmlapi = GetApiData(ApiMethode.RunProgram, new Dictionary<string, object> { { "program_id", Prog.ID } });
+            GetApiData(ApiMethode.RunProgram, new Dictionary<string, object> { { "program_id", Prog.ID } });
         }
         public void RunProgram(int ID)
         {
-            XmlDocument xmlapi = GetApiData(ApiMethode.RunProgram, new Dictionary<string, object> { { "program_id", ID } });
+            GetApiData(ApiMethode.RunProgram, new Dictionary<string, object> { { "program_id", ID } });
         }
 
         public HMFunction[] Functions
