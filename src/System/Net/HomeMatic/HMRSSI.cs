@@ -73,12 +73,12 @@ namespace System.Net.HomeMatic
         }
 
         /// <summary>
-        /// 10,000,000 ticks at 100 ns each is one second; a never-set lastUpdate
-        /// (DateTime.MinValue) always counts as stale.
+        /// Stale after one second; a never-set lastUpdate (DateTime.MinValue) always counts as
+        /// stale.
         /// </summary>
         private bool UpdateRequired()
         {
-            return (DateTime.Now.Ticks - lastUpdate.Ticks) > 10000000;
+            return (DateTime.Now.Ticks - lastUpdate.Ticks) > TimeSpan.TicksPerSecond;
         }
         public void Update()
         {

@@ -127,7 +127,7 @@ namespace System.Net.HomeMatic
 
         private bool UpdateRequired()
         {
-            return (DateTime.Now.Ticks - lastUpdate.Ticks) > 10000000;
+            return (DateTime.Now.Ticks - lastUpdate.Ticks) > TimeSpan.TicksPerSecond;
         }
         /// <summary>
         /// Fetches the whole variable list and re-reads the node whose name matches exactly; with
