@@ -122,10 +122,10 @@ namespace System.HomeMatic
                 {
                     // A non-null version reply counts as connected; any other outcome leaves the
                     // control Inactive and Disconnected.
-                    XmlNode n = _api.GetApiData(ApiMethode.Version);
-                    if (n != null)
+                    XmlNode reply = _api.GetApiData(ApiMethode.Version);
+                    if (reply != null)
                     {
-                        _version = n.InnerText;
+                        _version = reply.InnerText;
                         bInit = true;
                         SetState(ImageState.Active);
                         _connectionState = ConnectionState.Connected;

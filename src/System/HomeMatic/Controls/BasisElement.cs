@@ -240,24 +240,24 @@ namespace System.HomeMatic.Controls
             {
                 bgBrush = Brushes.White;
             }
-            System.Drawing.Font Font = new System.Drawing.Font(this.Font.FontFamily, FontSize, Style);
+            System.Drawing.Font font = new System.Drawing.Font(this.Font.FontFamily, FontSize, Style);
             // Drawing the text offset by ±1 and +2 px in the halo brush gives an outline before
             // the colored text goes on top.
-            g.DrawString(Text, Font, bgBrush, x, y - 1);
-            g.DrawString(Text, Font, bgBrush, x - 1, y);
-            g.DrawString(Text, Font, bgBrush, x + 1, y + 1);
+            g.DrawString(Text, font, bgBrush, x, y - 1);
+            g.DrawString(Text, font, bgBrush, x - 1, y);
+            g.DrawString(Text, font, bgBrush, x + 1, y + 1);
             
-            g.DrawString(Text, Font, bgBrush, x + 1, y);
-            g.DrawString(Text, Font, bgBrush, x, y + 1);
-            g.DrawString(Text, Font, bgBrush, x + 1, y - 1);
-            g.DrawString(Text, Font, bgBrush, x - 1, y + 1);
+            g.DrawString(Text, font, bgBrush, x + 1, y);
+            g.DrawString(Text, font, bgBrush, x, y + 1);
+            g.DrawString(Text, font, bgBrush, x + 1, y - 1);
+            g.DrawString(Text, font, bgBrush, x - 1, y + 1);
 
-            g.DrawString(Text, Font, bgBrush, x + 2, y + 2);
-            g.DrawString(Text, Font, bgBrush, x + 2, y + 1);
-            g.DrawString(Text, Font, bgBrush, x + 1, y + 2);
+            g.DrawString(Text, font, bgBrush, x + 2, y + 2);
+            g.DrawString(Text, font, bgBrush, x + 2, y + 1);
+            g.DrawString(Text, font, bgBrush, x + 1, y + 2);
 
-            using (Brush fgBrush = new SolidBrush(ForeColor)) g.DrawString(Text, Font, fgBrush, x, y);
-            Font.Dispose();
+            using (Brush fgBrush = new SolidBrush(ForeColor)) g.DrawString(Text, font, fgBrush, x, y);
+            font.Dispose();
         }
         protected void WriteText(Graphics g, String Text, float FontSize, float x, float y)
         {
@@ -266,22 +266,22 @@ namespace System.HomeMatic.Controls
             {
                 bgBrush = Brushes.White;
             }
-            System.Drawing.Font Font = new System.Drawing.Font(this.Font.FontFamily, FontSize);
-            g.DrawString(Text, Font, bgBrush, x, y - 1);
-            g.DrawString(Text, Font, bgBrush, x - 1, y);
-            g.DrawString(Text, Font, bgBrush, x + 1, y + 1);
+            System.Drawing.Font font = new System.Drawing.Font(this.Font.FontFamily, FontSize);
+            g.DrawString(Text, font, bgBrush, x, y - 1);
+            g.DrawString(Text, font, bgBrush, x - 1, y);
+            g.DrawString(Text, font, bgBrush, x + 1, y + 1);
 
-            g.DrawString(Text, Font, bgBrush, x + 1, y);
-            g.DrawString(Text, Font, bgBrush, x, y + 1);
-            g.DrawString(Text, Font, bgBrush, x + 1, y - 1);
-            g.DrawString(Text, Font, bgBrush, x - 1, y + 1);
+            g.DrawString(Text, font, bgBrush, x + 1, y);
+            g.DrawString(Text, font, bgBrush, x, y + 1);
+            g.DrawString(Text, font, bgBrush, x + 1, y - 1);
+            g.DrawString(Text, font, bgBrush, x - 1, y + 1);
 
-            g.DrawString(Text, Font, bgBrush, x + 2, y + 2);
-            g.DrawString(Text, Font, bgBrush, x + 2, y + 1);
-            g.DrawString(Text, Font, bgBrush, x + 1, y + 2);
+            g.DrawString(Text, font, bgBrush, x + 2, y + 2);
+            g.DrawString(Text, font, bgBrush, x + 2, y + 1);
+            g.DrawString(Text, font, bgBrush, x + 1, y + 2);
 
-            using (Brush fgBrush = new SolidBrush(ForeColor)) g.DrawString(Text, Font, fgBrush, x, y);
-            Font.Dispose();
+            using (Brush fgBrush = new SolidBrush(ForeColor)) g.DrawString(Text, font, fgBrush, x, y);
+            font.Dispose();
         }
         protected void WriteText(Graphics g, String Text, float x, float y)
         {
