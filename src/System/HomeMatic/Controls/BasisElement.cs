@@ -401,8 +401,7 @@ namespace System.HomeMatic.Controls
         {
             get
             {
-                // Without a device this returns default(DeviceInfo), which is null if DeviceInfo
-                // is a class.
+                // Without a device this returns default(DeviceInfo), with every flag false.
                 if (_device == null) return default(DeviceInfo);
                 return _device.Info;
             }

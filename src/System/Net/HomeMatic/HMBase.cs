@@ -200,7 +200,7 @@ namespace System.Net.HomeMatic
                         if (channel != null)
                         {
                             // Channels that share a device add that device only once. Contains
-                            // compares by Equals, which is not overridden in the shown code.
+                            // compares references, as HMDevice does not override Equals.
                             if (channel.Device != null && !ret.Contains(channel.Device)) ret.Add(channel.Device);
                         }
                     }

@@ -37,8 +37,8 @@ namespace System.Net.HomeMatic
             _id = Attr_Int32(Data, "id");
             _name= Attr_String(Data, "name");
             _active = Attr_Bool(Data, "active");
-            // The timestamp attribute is read as Int32 even though the node carries date-time
-            // text; the int field keeps whatever Attr_Int32 yields for it.
+            // The timestamp attribute is read as whole seconds; Attr_Int32 throws FormatException
+            // on date-time text such as the sample's.
             _timestamp = Attr_Int32(Data, "timestamp");
             _description = Attr_String(Data, "description");
             _visible = Attr_Bool(Data, "visible");

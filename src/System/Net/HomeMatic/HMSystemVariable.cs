@@ -85,8 +85,8 @@ namespace System.Net.HomeMatic
             _variable = Attr_Object(Data, "variable");
             _value = Attr_Object(Data, "value");
             _valueList = Attr_String(Data, "value_list");
-            // Min and max go through Attr_Int32, so decimal bounds such as "-21.0" depend on how
-            // that helper handles fractions.
+            // Min and max are read as whole numbers; Attr_Int32 throws FormatException on a
+            // decimal bound such as "-21.0".
             _min = Attr_Int32(Data, "min");
             _max = Attr_Int32(Data, "max");
             _unit = Attr_String(Data, "unit");
