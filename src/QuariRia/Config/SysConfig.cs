@@ -26,22 +26,22 @@ namespace QuariRia.Config
         /// </summary>
         internal static string Get_SystemName()
         {
-            string xx = "";
+            string systemName = "";
             try
             {
-                xx = GetConfig("SystemName");
-                if ((!"系统名称".Equals(xx)) && (!"".Equals(xx)))
+                systemName = GetConfig("SystemName");
+                if ((!"系统名称".Equals(systemName)) && (!"".Equals(systemName)))
                 { }
                 else
                 {
-                    xx = ""; 
+                    systemName = ""; 
                 }
             }
             catch (Exception)
             {
-                xx = "";
+                systemName = "";
             }
-            return xx;
+            return systemName;
         }
 
 
